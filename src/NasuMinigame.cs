@@ -157,7 +157,7 @@ namespace NasuMod
             WaitTimer = 0;
             Game1.changeMusicTrack("NasuMenu", true, Game1.MusicContext.MiniGame);
             BonusEggplantOn = false;
-            HighScore = 0;
+            HighScore = helper.Data.ReadJsonFile<ModData>("data.json")?.HighScore ?? 0;
         }
 
         public bool tick(GameTime time)
@@ -437,10 +437,13 @@ namespace NasuMod
 
                 if (WaitTimer < 0)
                 {
-                    // The high score is kept only in memory for this instance, and never for runs
-                    // played with the secret active.
+                    // A new high score is stored, so the next minigame opened starts with it; runs
+                    // played with the secret active never count.
                     if (!ActivateSecret && CurrentScore > HighScore)
+                    {
                         HighScore = CurrentScore;
+                        Helper.Data.WriteJsonFile("data.json", new ModData { HighScore = HighScore });
+                    }
                     State = GameState.GS_TITLE;
                     ActivateSecret = false;
                     SecretIndex = 0;

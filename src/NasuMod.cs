@@ -196,6 +196,7 @@ namespace NasuMod
 
                 harmony.Patch(AccessTools.Method(typeof(StardewValley.NPC), nameof(StardewValley.NPC.checkAction)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.NPCCheckAction_Patch)));
                 harmony.Patch(AccessTools.Method(typeof(StardewValley.NPC), nameof(StardewValley.NPC.getHitByPlayer)), postfix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.getHitByPlayer_patch)));
+                harmony.Patch(AccessTools.Method(typeof(StardewValley.Object), nameof(StardewValley.Object.checkForAction)), prefix: new HarmonyMethod(typeof(NasuMachine), nameof(NasuMachine.checkForActionPatch)));
 
             }
             catch (Exception e)
