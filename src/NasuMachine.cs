@@ -82,8 +82,9 @@ namespace NasuMod
 
         public static bool checkForActionPatch(ref bool __result, SObject __instance, bool justCheckingForActivity)
         {
-            // A check-only call reports the object as usable and skips the original method.
-            if (justCheckingForActivity)
+            // A check-only call reports the NASU machine as usable and skips the original method;
+            // other objects are left to the game's own check.
+            if (justCheckingForActivity && __instance.name == "NASU")
             {
                 __result = true;
                 return false;
@@ -92,8 +93,8 @@ namespace NasuMod
                 NasuMachine.start();
             }
 
-            // After a real use, __result is true and returning it also lets the original method
-            // run.
+            // After a real use, or a check of another object, __result is true and returning it
+            // also lets the original method run, which gives the answer.
             __result = true;
 
             return __result;

@@ -203,9 +203,9 @@ namespace NasuMod
                     EggplantPos.Y = -20;
                     // The START sprite is shown while this is non-negative, so for 68 ticks.
                     StartTimer = 67;
-                    --Score10Timer;
-                    --Score300Timer;
-                    --Score1000Timer;
+                    Score10Timer = -1;
+                    Score300Timer = -1;
+                    Score1000Timer = -1;
                     EggplantFloorFlashRed = false;
                     BonusEggplantOn = false;
                     // The bonus eggplant starts far off to the right, so it first appears only

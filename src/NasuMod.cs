@@ -51,7 +51,7 @@ namespace NasuMod
 
             // The top of the bicycle goes on the Front layer, one row above its base, so it draws
             // over the player instead of blocking movement.
-            fl.Tiles[5, 12] = new xTile.Tiles.StaticTile(bl, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 0);
+            fl.Tiles[5, 12] = new xTile.Tiles.StaticTile(fl, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 0);
 
             // The two base tiles sit on Buildings so they block walking and can carry the Action
             // property read below.

@@ -83,6 +83,7 @@ namespace NasuMod.Tests
 
             Assert.True(machine.checkForAction(Game1.player, true));
             Assert.Null(Game1.currentMinigame);
+            Assert.False(new SObject { name = "Chest" }.checkForAction(Game1.player, true));
             new SObject { name = "Chest" }.checkForAction(Game1.player);
             Assert.Null(Game1.currentMinigame);
 
@@ -102,6 +103,7 @@ namespace NasuMod.Tests
             StaticTile right = (StaticTile)map.GetLayer("Buildings").Tiles[6, 13];
             Assert.Equal(new[] { 0, 2, 3 }, new[] { top.TileIndex, left.TileIndex, right.TileIndex });
             Assert.All(new[] { top, left, right }, tile => Assert.Same(sheet, tile.TileSheet));
+            Assert.Same(map.GetLayer("Front"), top.Layer);
             Assert.Equal("WarpToMado 3 3 Custom_MadotsukiRoom", left.Properties["Action"]);
             Assert.Equal("WarpToMado 3 3 Custom_MadotsukiRoom", right.Properties["Action"]);
         }

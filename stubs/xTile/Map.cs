@@ -92,11 +92,13 @@ namespace xTile.Tiles
     /// </summary>
     public abstract class Tile
     {
+        public readonly Layer Layer;
         public readonly TileSheet TileSheet;
         public readonly Dictionary<string, string> Properties = new Dictionary<string, string>();
 
         protected Tile(Layer layer, TileSheet tileSheet, BlendMode blendMode)
         {
+            Layer = layer;
             TileSheet = tileSheet;
         }
     }
