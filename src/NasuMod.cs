@@ -27,7 +27,7 @@ namespace NasuMod
         }
 
         internal static IMonitor monitor;
-        public static StardewValley.Object sdata;
+        public static StardewValley.Object offeredObject;
 
         /// <summary>
         /// Only the bus stop map is edited; every other asset passes through untouched.
@@ -46,29 +46,29 @@ namespace NasuMod
             // tile indexes used below depend on that layout.
             target_map.AddTileSheet(new xTile.Tiles.TileSheet("z_madobike_tilesheet", target_map, Helper.Content.GetActualAssetKey("assets/madobike.png"), new xTile.Dimensions.Size(2, 2), new xTile.Dimensions.Size(16, 16)));
 
-            xTile.Layers.Layer bl = target_map.GetLayer("Buildings");
-            xTile.Layers.Layer fl = target_map.GetLayer("Front");
+            xTile.Layers.Layer buildingsLayer = target_map.GetLayer("Buildings");
+            xTile.Layers.Layer frontLayer = target_map.GetLayer("Front");
 
             // The top of the bicycle goes on the Front layer, one row above its base, so it draws
             // over the player instead of blocking movement.
-            fl.Tiles[5, 12] = new xTile.Tiles.StaticTile(fl, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 0);
+            frontLayer.Tiles[5, 12] = new xTile.Tiles.StaticTile(frontLayer, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 0);
 
             // The two base tiles sit on Buildings so they block walking and can carry the Action
             // property read below.
-            bl.Tiles[5, 13] = new xTile.Tiles.StaticTile(bl, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 2);
-            bl.Tiles[6, 13] = new xTile.Tiles.StaticTile(bl, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 3);
+            buildingsLayer.Tiles[5, 13] = new xTile.Tiles.StaticTile(buildingsLayer, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 2);
+            buildingsLayer.Tiles[6, 13] = new xTile.Tiles.StaticTile(buildingsLayer, target_map.GetTileSheet("z_madobike_tilesheet"), xTile.Tiles.BlendMode.Alpha, tileIndex: 3);
 
             // Add warp position here
-            var madoTile11 = GetTile(target_map, "Buildings", 5, 13);
+            var leftBaseTile = GetTile(target_map, "Buildings", 5, 13);
             // Stop quietly if nothing can be picked at this spot, leaving the tile without a warp.
-            if (madoTile11 == null) return;
+            if (leftBaseTile == null) return;
             // Both base tiles get the same action, so touching either half of the bicycle warps to
             // 3,3 in the custom room.
-            madoTile11.Properties["Action"] = $"WarpToMado 3 3 Custom_MadotsukiRoom";
+            leftBaseTile.Properties["Action"] = "WarpToMado 3 3 Custom_MadotsukiRoom";
 
-            var madoTile10 = GetTile(target_map, "Buildings", 6, 13);
-            if (madoTile10 == null) return;
-            madoTile10.Properties["Action"] = $"WarpToMado 3 3 Custom_MadotsukiRoom";
+            var rightBaseTile = GetTile(target_map, "Buildings", 6, 13);
+            if (rightBaseTile == null) return;
+            rightBaseTile.Properties["Action"] = "WarpToMado 3 3 Custom_MadotsukiRoom";
         }
 
         private xTile.Tiles.Tile GetTile(xTile.Map map, string layerName, int tileX, int tileY)
@@ -115,49 +115,49 @@ namespace NasuMod
 
             // Every cue below needs a file at sound/music_<name>.wav or sound/sfx_<name>.wav; a
             // file that is missing or fails to load is logged, and the rest still register.
-            i(helper, "NasuMenu", CueCategory.Music, loop: true);
-            i(helper, "NasuPlay", CueCategory.Music, loop: true);
-            i(helper, "NasuGameOver", CueCategory.Music, loop: false);
-            i(helper, "NasuSilence", CueCategory.Music, loop: true);
-            i(helper, "NasuWalk", CueCategory.Sound, loop: false);
-            i(helper, "NasuJump", CueCategory.Sound, loop: false);
-            i(helper, "NasuGet", CueCategory.Sound, loop: false);
-            i(helper, "NasuBonus", CueCategory.Sound, loop: false);
-            i(helper, "NasuLose", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "NasuMenu", CueCategory.Music, loop: true);
+            RegisterCue(helper, "NasuPlay", CueCategory.Music, loop: true);
+            RegisterCue(helper, "NasuGameOver", CueCategory.Music, loop: false);
+            RegisterCue(helper, "NasuSilence", CueCategory.Music, loop: true);
+            RegisterCue(helper, "NasuWalk", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "NasuJump", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "NasuGet", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "NasuBonus", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "NasuLose", CueCategory.Sound, loop: false);
 
-            i(helper, "MadoBicycle", CueCategory.Sound, loop: false);
-            i(helper, "MadoFootstep", CueCategory.Footsteps, loop: false);
+            RegisterCue(helper, "MadoBicycle", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoFootstep", CueCategory.Footsteps, loop: false);
 
-            i(helper, "MadoFlute", CueCategory.Music, loop: true);
-            i(helper, "MadoCheckered", CueCategory.Music, loop: true);
-            i(helper, "MadoDesert", CueCategory.Music, loop: true);
-            i(helper, "MadoFlowers", CueCategory.Music, loop: true);
-            i(helper, "MadoHell", CueCategory.Music, loop: true);
-            i(helper, "MadoIgloo", CueCategory.Music, loop: true);
-            i(helper, "MadoSave", CueCategory.Music, loop: true);
-            i(helper, "MadoShore", CueCategory.Music, loop: true);
-            i(helper, "MadoUboa", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoFlute", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoCheckered", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoDesert", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoFlowers", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoHell", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoIgloo", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoSave", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoShore", CueCategory.Music, loop: true);
+            RegisterCue(helper, "MadoUboa", CueCategory.Music, loop: true);
 
 
-            i(helper, "Flute1", CueCategory.Sound, loop: false);
-            i(helper, "Flute2", CueCategory.Sound, loop: false);
-            i(helper, "Flute3", CueCategory.Sound, loop: false);
-            i(helper, "Flute4", CueCategory.Sound, loop: false);
-            i(helper, "Flute5", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "Flute1", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "Flute2", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "Flute3", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "Flute4", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "Flute5", CueCategory.Sound, loop: false);
 
-            i(helper, "MadoRub2", CueCategory.Sound, loop: false);
-            i(helper, "MadoRub1", CueCategory.Sound, loop: false);
-            i(helper, "MadoClick", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko0", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko1", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko2", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko3", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko4", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko5", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko6", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko7", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko8", CueCategory.Sound, loop: false);
-            i(helper, "MadoPoniko9", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoRub2", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoRub1", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoClick", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko0", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko1", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko2", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko3", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko4", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko5", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko6", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko7", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko8", CueCategory.Sound, loop: false);
+            RegisterCue(helper, "MadoPoniko9", CueCategory.Sound, loop: false);
 
             #endregion sound
 
@@ -211,7 +211,7 @@ namespace NasuMod
         /// Registers one custom cue with the game's sound bank; by default one instance plays at a
         /// time, and a new play replaces the oldest.
         /// </summary>
-        private void i(IModHelper Helper, string name, CueCategory category, bool loop = false, int instanceLimit = 1, CueDefinition.LimitBehavior limitBehavior = CueDefinition.LimitBehavior.ReplaceOldest, CueDefinition cue = null)
+        private void RegisterCue(IModHelper helper, string name, CueCategory category, bool loop = false, int instanceLimit = 1, CueDefinition.LimitBehavior limitBehavior = CueDefinition.LimitBehavior.ReplaceOldest, CueDefinition cue = null)
         {
             if (cue == null)
                 cue = new CueDefinition();
@@ -241,7 +241,7 @@ namespace NasuMod
             }
 
             // 反斜杠(\)被转义序列使用.
-            string file_path = Path.Combine(Helper.DirectoryPath, "sound/" + type_sound + name + ".wav");
+            string file_path = Path.Combine(helper.DirectoryPath, "sound/" + type_sound + name + ".wav");
             try
             {
                 // The stream is closed once decoding is done, before the cue is registered.

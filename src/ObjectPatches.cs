@@ -122,7 +122,7 @@ namespace NasuMod
         /// </summary>
         public static void tryToReceiveActiveObject_Patch(Farmer who)
         {
-            NasuMod.sdata = who.ActiveObject;
+            NasuMod.offeredObject = who.ActiveObject;
         }
 
         /// <summary>
@@ -130,9 +130,9 @@ namespace NasuMod
         /// </summary>
         public static void tryToReceiveActiveObject_post(NPC __instance, Farmer who)
         {
-            if (__instance.Name != "Poniko" || NasuMod.sdata == null || NasuMod.sdata.name != "Eggplant")
+            if (__instance.Name != "Poniko" || NasuMod.offeredObject == null || NasuMod.offeredObject.name != "Eggplant")
                 return;
-            who.addItemByMenuIfNecessary(NasuMachine.GetNew(NasuMod.sdata), null);
+            who.addItemByMenuIfNecessary(NasuMachine.GetNew(NasuMod.offeredObject), null);
         }
     }
 }
