@@ -174,9 +174,8 @@ namespace NasuMod
 
                 // actions
                 harmony.Patch(AccessTools.Method(typeof(GameLocation), nameof(GameLocation.answerDialogueAction)), postfix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.answerDialogueAction_Postfix)));
-                // The method named as a postfix is used here as a prefix, so its return value
-                // decides whether the game's performAction runs at all.
-                harmony.Patch(AccessTools.Method(typeof(GameLocation), nameof(GameLocation.performAction)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.performAction_Postfix)));
+                // The prefix's return value decides whether the game's performAction runs at all.
+                harmony.Patch(AccessTools.Method(typeof(GameLocation), nameof(GameLocation.performAction)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.performAction_Prefix)));
 
                 // direction
                 harmony.Patch(AccessTools.Method(typeof(StardewValley.AnimatedSprite), nameof(StardewValley.AnimatedSprite.AnimateDown)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.AnimateDown_Patch)));
@@ -185,7 +184,7 @@ namespace NasuMod
                 harmony.Patch(AccessTools.Method(typeof(StardewValley.AnimatedSprite), nameof(StardewValley.AnimatedSprite.AnimateLeft)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.AnimateLeft_Patch)));
 
                 // gifts
-                harmony.Patch(AccessTools.Method(typeof(StardewValley.NPC), nameof(StardewValley.NPC.receiveGift)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.recieveGift_Prefix)));
+                harmony.Patch(AccessTools.Method(typeof(StardewValley.NPC), nameof(StardewValley.NPC.receiveGift)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.receiveGift_Prefix)));
                 // The same target gets a prefix and a postfix, one before the original call and
                 // one after it.
                 harmony.Patch(AccessTools.Method(typeof(StardewValley.NPC), nameof(StardewValley.NPC.tryToReceiveActiveObject)), prefix: new HarmonyMethod(typeof(ObjectPatches), nameof(ObjectPatches.tryToReceiveActiveObject_Patch)));

@@ -22,7 +22,7 @@ namespace NasuMod
         /// A prefix: WarpToMado asks first, with the whole action as the dialog key, so that the
         /// answer gets the action's words back as its questionParams. Other actions go to the game.
         /// </summary>
-        public static bool performAction_Postfix(GameLocation __instance, string action, ref bool __result)
+        public static bool performAction_Prefix(GameLocation __instance, string action, ref bool __result)
         {
             if (action.Split(' ')[0] != "WarpToMado")
                 return true;
@@ -102,7 +102,7 @@ namespace NasuMod
             PonikoSound(__instance);
         }
 
-        public static void recieveGift_Prefix(NPC __instance)
+        public static void receiveGift_Prefix(NPC __instance)
         {
             PonikoSound(__instance);
         }
