@@ -28,9 +28,7 @@ namespace NasuMod
         }
         public NasuMachine(Vector2 tileLocation, int parentSheetIndex, bool isRecipe = false) : this()
         {
-            bool isRecipe_ = isRecipe;
-
-            this.isRecipe.Value = isRecipe_;
+            this.isRecipe.Value = isRecipe;
             this.tileLocation.Value = tileLocation;
             this.ParentSheetIndex = parentSheetIndex;
             base.canBeSetDown.Value = true;
@@ -42,17 +40,17 @@ namespace NasuMod
 
             if (data != null)
             {
-                string[] arg_4A_split = data.Split(new char[]
+                string[] fields = data.Split(new char[]
                 {
                     '/'
                 });
 
                 // Fields are split by '/'; field 3 holds the type, and when there is a second
                 // word, that word is the category number.
-                this.name = arg_4A_split[0];
-                this.price.Value = Convert.ToInt32(arg_4A_split[1]);
-                this.edibility.Value = Convert.ToInt32(arg_4A_split[2]);
-                string[] category = arg_4A_split[3].Split(new char[]
+                this.name = fields[0];
+                this.price.Value = Convert.ToInt32(fields[1]);
+                this.edibility.Value = Convert.ToInt32(fields[2]);
+                string[] category = fields[3].Split(new char[]
                 {
                     ' '
                 });
@@ -61,10 +59,10 @@ namespace NasuMod
                 {
                     this.Category = Convert.ToInt32(category[1]);
                 }
-                setOutdoors.Value = Convert.ToBoolean(arg_4A_split[5]);
-                setIndoors.Value = Convert.ToBoolean(arg_4A_split[6]);
-                fragility.Value = Convert.ToInt32(arg_4A_split[7]);
-                isLamp.Value = (arg_4A_split.Length > 8 && arg_4A_split[8].Equals("true"));
+                setOutdoors.Value = Convert.ToBoolean(fields[5]);
+                setIndoors.Value = Convert.ToBoolean(fields[6]);
+                fragility.Value = Convert.ToInt32(fields[7]);
+                isLamp.Value = (fields.Length > 8 && fields[8].Equals("true"));
             }
             // The name is always overwritten afterwards, because checkForActionPatch looks for the
             // exact string NASU.
@@ -103,7 +101,7 @@ namespace NasuMod
         public static void start()
         {
             // Replacing the current minigame starts a fresh NasuMinigame each time.
-            Game1.currentMinigame = (IMinigame)new NasuMinigame();
+            Game1.currentMinigame = new NasuMinigame();
         }
 
     }
