@@ -303,7 +303,7 @@ namespace NasuMod
                 // eggplant.
                 Rectangle PlayerRect = new Rectangle(PlayerPos.X + 11, PlayerPos.Y + 14, 3, 1);
                 Rectangle EggplantRect = new Rectangle(EggplantPos, EggplantSize);
-                Rectangle BonusEggplantRect = new Rectangle((int)BonusEggplantPos.X, (int)BonusEggplantPos.Y, (int)EggplantSize.X, (int)EggplantSize.Y);
+                Rectangle BonusEggplantRect = new Rectangle((int)BonusEggplantPos.X, (int)BonusEggplantPos.Y, EggplantSize.X, EggplantSize.Y);
 
                 // Catches count only while airborne. A second catch within the same jump, from
                 // either eggplant, adds the 1000 bonus because EggplantGetThisJump is only cleared
@@ -607,13 +607,13 @@ namespace NasuMod
                 }
 
                 b.Draw(SpriteBonusEggplant, new Rectangle(CalcuateOffset(new Point((int)BonusEggplantPos.X, (int)BonusEggplantPos.Y)),
-                    CalculateSize((int)EggplantSize.X, (int)EggplantSize.Y)), Color.White);
-                b.Draw(SpriteEggplant, new Rectangle(CalcuateOffset(EggplantPos), CalculateSize((int)EggplantSize.X, (int)EggplantSize.Y)), Color.White);
+                    CalculateSize(EggplantSize.X, EggplantSize.Y)), Color.White);
+                b.Draw(SpriteEggplant, new Rectangle(CalcuateOffset(EggplantPos), CalculateSize(EggplantSize.X, EggplantSize.Y)), Color.White);
 
                 if(Score10Timer >= 0)
-                    b.Draw(SpriteScore10, new Rectangle(CalcuateOffset(new Point(Score10Pos.X, Score10Pos.Y)), CalculateSize(6, 5)), Color.White);
+                    b.Draw(SpriteScore10, new Rectangle(CalcuateOffset(Score10Pos), CalculateSize(6, 5)), Color.White);
                 if(Score300Timer >= 0)
-                    b.Draw(SpriteScore300, new Rectangle(CalcuateOffset(new Point(Score300Pos.X, Score300Pos.Y)), CalculateSize(11, 5)), Color.White);
+                    b.Draw(SpriteScore300, new Rectangle(CalcuateOffset(Score300Pos), CalculateSize(11, 5)), Color.White);
                 if (Score1000Timer >= 0)
                     b.Draw(SpriteBonus1000, new Rectangle(CalcuateOffset(new Point(73, 67)), CalculateSize(39, 12)), Color.White);
                 if (StartTimer >= 0)
@@ -709,7 +709,7 @@ namespace NasuMod
         /// </summary>
         public void changeScreenSize()
         {
-            Scale = ((float)Game1.viewport.Height * .66f )/ BaseH;
+            Scale = (Game1.viewport.Height * .66f )/ BaseH;
             DestRect.Width = (int)Math.Round(BaseW * Scale);
             DestRect.Height = (int)Math.Round(BaseH * Scale);
             DestRect.X = (int)Math.Round((Game1.viewport.Width - DestRect.Width) / 2f);

@@ -104,7 +104,7 @@ namespace NasuMod
                 // Index 141 is passed both here and in NasuMachine.GetNew, so the two stay in
                 // line.
                 var item = new NasuMachine(Vector2.Zero, 141, false);
-                Game1.player.addItemByMenuIfNecessary((Item)item, null);
+                Game1.player.addItemByMenuIfNecessary(item, null);
             }));
 
 
