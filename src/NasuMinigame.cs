@@ -606,18 +606,18 @@ namespace NasuMod
 						break;
                 }
 
-                b.Draw(SpriteBonusEggplant, new Rectangle(CalcuateOffset(new Point((int)BonusEggplantPos.X, (int)BonusEggplantPos.Y)),
+                b.Draw(SpriteBonusEggplant, new Rectangle(CalculateOffset(new Point((int)BonusEggplantPos.X, (int)BonusEggplantPos.Y)),
                     CalculateSize(EggplantSize.X, EggplantSize.Y)), Color.White);
-                b.Draw(SpriteEggplant, new Rectangle(CalcuateOffset(EggplantPos), CalculateSize(EggplantSize.X, EggplantSize.Y)), Color.White);
+                b.Draw(SpriteEggplant, new Rectangle(CalculateOffset(EggplantPos), CalculateSize(EggplantSize.X, EggplantSize.Y)), Color.White);
 
                 if(Score10Timer >= 0)
-                    b.Draw(SpriteScore10, new Rectangle(CalcuateOffset(Score10Pos), CalculateSize(6, 5)), Color.White);
+                    b.Draw(SpriteScore10, new Rectangle(CalculateOffset(Score10Pos), CalculateSize(6, 5)), Color.White);
                 if(Score300Timer >= 0)
-                    b.Draw(SpriteScore300, new Rectangle(CalcuateOffset(Score300Pos), CalculateSize(11, 5)), Color.White);
+                    b.Draw(SpriteScore300, new Rectangle(CalculateOffset(Score300Pos), CalculateSize(11, 5)), Color.White);
                 if (Score1000Timer >= 0)
-                    b.Draw(SpriteBonus1000, new Rectangle(CalcuateOffset(new Point(73, 67)), CalculateSize(39, 12)), Color.White);
+                    b.Draw(SpriteBonus1000, new Rectangle(CalculateOffset(new Point(73, 67)), CalculateSize(39, 12)), Color.White);
                 if (StartTimer >= 0)
-                    b.Draw(SpriteStart, new Rectangle(CalcuateOffset(new Point(73, 63)), CalculateSize(38, 5)), Color.White);
+                    b.Draw(SpriteStart, new Rectangle(CalculateOffset(new Point(73, 63)), CalculateSize(38, 5)), Color.White);
             }
             else if (State == GameState.GS_GAMEOVER)
             {
@@ -628,7 +628,7 @@ namespace NasuMod
             // The 480x300 border is placed 148 base units left of the play area, which centres it
             // horizontally because (480 - 184) / 2 = 148. It is drawn last so that it covers
             // everything else.
-            b.Draw(Border, new Rectangle(CalcuateOffset(new Point(-72 - 76, -27 -50)), CalculateSize(480, 300)), Color.White);
+            b.Draw(Border, new Rectangle(CalculateOffset(new Point(-72 - 76, -27 -50)), CalculateSize(480, 300)), Color.White);
             b.End();
         }
 
@@ -648,7 +648,7 @@ namespace NasuMod
         /// Converts base-area coordinates to screen pixels by scaling and adding the play area's
         /// top-left corner.
         /// </summary>
-        public Point CalcuateOffset(Point offset)
+        public Point CalculateOffset(Point offset)
         {
             offset.X = DestRect.X + (int)Math.Round(offset.X * Scale);
             offset.Y = DestRect.Y + (int)Math.Round(offset.Y * Scale);
@@ -669,7 +669,7 @@ namespace NasuMod
             int ExtraHeight = 0;
             if (ActivateSecret)
                 ExtraHeight = 21;
-            b.Draw(SpritesPlayer, new Rectangle(CalcuateOffset(PlayerPos), CalculateSize(21, 21)), new Rectangle(frame * 21, ExtraHeight, 21, 21), Color.White);
+            b.Draw(SpritesPlayer, new Rectangle(CalculateOffset(PlayerPos), CalculateSize(21, 21)), new Rectangle(frame * 21, ExtraHeight, 21, 21), Color.White);
         }
 
         /// <summary>
